@@ -163,7 +163,7 @@ namespace E8conf101
             this.InitializeComponent();
             if (args != null)
             {
-                if (args.Length > 3)
+                if (args.Length > 4)
                 {
                     this.inArgs = args;
                 }
@@ -254,9 +254,8 @@ namespace E8conf101
                         {
                             this.vers = reader.GetAttribute("Version");
                             this.NameComPort = reader.GetAttribute("COMport");
-                            // Convert.ToInt32 returns 0 for a missing attribute, so a file without
-                            // BaudRate sets BaudRate to 0 rather than keeping 9600.
-                            this.BaudRate = Convert.ToInt32(reader.GetAttribute("BaudRate"));
+                            // A file without BaudRate keeps the current BaudRate.
+                            this.BaudRate = Convert.ToInt32(reader.GetAttribute("BaudRate") ?? this.BaudRate.ToString());
                             Point point = new Point {
                                 X = Convert.ToInt32(reader.GetAttribute("BaseWindowX")),
                                 Y = Convert.ToInt32(reader.GetAttribute("BaseWindowY"))
@@ -284,12 +283,11 @@ namespace E8conf101
                             {
                                 this.Debug_Window.StartPosition = FormStartPosition.CenterScreen;
                             }
-                            // The debug window size is read here but never applied, so
-                            // DebugSizeWidth and DebugSizeHeight only round-trip through the file.
                             Size size2 = new Size {
                                 Width = Convert.ToInt32(reader.GetAttribute("DebugSizeWidth")),
                                 Height = Convert.ToInt32(reader.GetAttribute("DebugSizeHeight"))
                             };
+                            this.Debug_Window.Size = size2;
                         }
                         catch
                         {
@@ -408,6 +406,7 @@ namespace E8conf101
         {
             int startInd;
             this.numReceive = this.ModBus.GetReceivedDataInd(ref this.receive, out startInd);
+            this.indexRxInd = ((startInd - this.numReceive) + 1 + this.ModBus.Rx_Lenght) % this.ModBus.Rx_Lenght;
             // The state 2 tick returns before any receive-side handling, so that tick's received
             // data is not processed or shown.
             if (this.cntrResProtRs == 2)
@@ -820,9 +819,9 @@ namespace E8conf101
         }
 
         /// <summary>
-        /// Command-line arguments need more than four entries: [1] port, [2] baud, [3] parity
-        /// o/e/other, and [4] device number. The constructor stores them when there are more than
-        /// three, so exactly four are kept but not applied here.
+        /// Command-line arguments need more than four entries: [0] the calling program or "-",
+        /// [1] port, [2] baud, [3] parity o/e/other, and [4] device number. The constructor stores
+        /// them only then.
         /// </summary>
         private void BasicForm_Load(object sender, EventArgs e)
         {
@@ -891,11 +890,10 @@ namespace E8conf101
             {
                 this.ModBus.CloseComPort();
             }
-            // When inArgs[0] is "-", the program launches "-.exe" with the current port, baud,
-            // parity letter and device number. The parity letter is rebuilt as n, o or e from the
-            // combo index. This needs at least five arguments, and the constructor's check only
-            // guarantees four.
-            if ((this.inArgs != null) && (this.inArgs[0] == "-"))
+            // Unless inArgs[0] is "-" (no caller), the calling program inArgs[0] + ".exe" is started
+            // again with the current port, baud, parity letter and device number. The parity
+            // letter is rebuilt as n, o or e from the combo index.
+            if ((this.inArgs != null) && (this.inArgs[0] != "-"))
             {
                 this.inArgs[3] = "n";
                 if (this.ParityComboBox.SelectedIndex == 1)
@@ -906,7 +904,7 @@ namespace E8conf101
                 {
                     this.inArgs[3] = "e";
                 }
-                this.NumDev1ComboBox.Text = this.inArgs[4];
+                this.inArgs[4] = this.NumDev1ComboBox.Text;
                 System.Diagnostics.Process process = new System.Diagnostics.Process {
                     StartInfo = { FileName = this.inArgs[0] + ".exe", Arguments = string.Concat(new object[] { this.inArgs[0], " ", this.NameComPort, " ", this.BaudRate, " ", this.inArgs[3], " ", this.inArgs[4] }) }
                 };
@@ -973,6 +971,612 @@ namespace E8conf101
                     item2.Checked = false;
                 }
             }
+        }
+
+        private const int EMPTY = 255;
+        private const int DEV_READ_MEAS = 1;
+        private const int DEV_AN_SAVE = 11;
+        private const int DEV_SAVE_NAME = 13;
+        private const int DEV_PASSW_ENTER = 14;
+        private const int DEV_PASSW_NEW_SAVE = 15;
+        private const int DEV_PASSW_RESET = 16;
+        private const int DEV_FIND_BY_SN = 17;
+        private const int DEV_Ch1_NOM_SAVE = 18;
+        private const int DEV_Ch1_DENOM_SAVE = 19;
+        private const int DEV_Ch1_MULT_SAVE = 20;
+        private const int DEV_Ch2_NOM_SAVE = 21;
+        private const int DEV_Ch2_DENOM_SAVE = 22;
+        private const int DEV_Ch2_MULT_SAVE = 23;
+        private const int DEV_Ch3_NOM_SAVE = 24;
+        private const int DEV_Ch3_DENOM_SAVE = 25;
+        private const int DEV_Ch3_MULT_SAVE = 26;
+        private const int DEV_SHEME_SAVE = 27;
+        private const int DEV_RS1_NUM_SAVE = 28;
+        private const int DEV_RS1_PROT_SAVE = 29;
+        private const int DEV_RS1_BAUD_SAVE = 30;
+        private const int DEV_RS1_CONF_SAVE = 31;
+        private const int DEV_RS1_PU25_PAR_SAVE = 32;
+        private const int DEV_RS1_PU25_TIME_SAVE = 33;
+        private const int DEV_RS2_NUM_SAVE = 34;
+        private const int DEV_RS2_PROT_SAVE = 35;
+        private const int DEV_RS2_BAUD_SAVE = 36;
+        private const int DEV_RS2_CONF_SAVE = 37;
+        private const int DEV_RS2_PU25_PAR_SAVE = 38;
+        private const int DEV_RS2_PU25_TIME_SAVE = 39;
+        private const int DEV_RS3_NUM_SAVE = 40;
+        private const int DEV_RS3_PROT_SAVE = 41;
+        private const int DEV_RS3_BAUD_SAVE = 42;
+        private const int DEV_RS3_CONF_SAVE = 43;
+        private const int DEV_RS3_PU25_PAR_SAVE = 44;
+        private const int DEV_RS3_PU25_TIME_SAVE = 45;
+        private const int DEV_AN1_PAR_SAVE = 46;
+        private const int DEV_AN1_TYPE_SAVE = 47;
+        private const int DEV_AN1_BEG_SAVE = 48;
+        private const int DEV_AN1_END_SAVE = 49;
+        private const int DEV_AN2_PAR_SAVE = 50;
+        private const int DEV_AN2_TYPE_SAVE = 51;
+        private const int DEV_AN2_BEG_SAVE = 52;
+        private const int DEV_AN2_END_SAVE = 53;
+        private const int DEV_AN3_PAR_SAVE = 54;
+        private const int DEV_AN3_TYPE_SAVE = 55;
+        private const int DEV_AN3_BEG_SAVE = 56;
+        private const int DEV_AN3_END_SAVE = 57;
+        private const int DEV_BRIGHT_SAVE = 58;
+        private const int DEV_PASSW_EN_SAVE = 59;
+
+        /// <summary>The register written by save state DEV_Ch1_NOM_SAVE + i (a nominal or denominator: its first register).</summary>
+        private static readonly ushort[] SaveRegs = new ushort[] {
+            0, 2, 14, 4, 6, 15, 8, 10, 16, 12, 29, 30, 31, 32, 33, 34, 35, 36, 37, 38, 39, 40, 41, 42, 43, 44, 45, 46,
+            17, 18, 19, 20, 21, 22, 23, 24, 25, 26, 27, 28, 47, 48 };
+
+        private string[] inArgs;
+        private string strNameXml = "";
+        private byte NumDev = 1;
+        private byte NumSend;
+        private int cntr_send;
+        private int next_cntr_send;
+        private int numReceive;
+        private int indexRxInd;
+        private int cntrNoAnswDev;
+        private int cntrWait4second;
+        private int wait4second = 20;
+        private int cntrFind;
+        private int cntrWaitFind;
+        private int cntrSaveAll;
+        private int cntrSaveOnePar;
+        private int numCnrtSaveOnePar = 1;
+        private bool F_saveAll;
+        private bool F_wasButton;
+        private bool F_clickPort;
+        private bool F_noReactClickPort;
+        private bool F_needStartSendTimer;
+        private ushort AnNum = 1;
+        private ushort AnData;
+        private int[] anArr = new int[2];
+        private short Ch1MultNew;
+        private short Ch2MultNew;
+        private short Ch3MultNew;
+        private ushort ShemeNew;
+        private ushort Rs1ProtNew;
+        private ushort Rs2ProtNew;
+        private ushort Rs3ProtNew;
+        private ushort Rs1ConfNew;
+        private ushort Rs2ConfNew;
+        private ushort Rs3ConfNew;
+        private ushort An1ParNew;
+        private ushort An2ParNew;
+        private ushort An3ParNew;
+        private ushort An1TypeNew;
+        private ushort An2TypeNew;
+        private ushort An3TypeNew;
+        private ushort An1BegNew;
+        private ushort An2BegNew;
+        private ushort An3BegNew;
+        private ushort An1EndNew;
+        private ushort An2EndNew;
+        private ushort An3EndNew;
+        private ushort PasswEnNew;
+        private E104bt52exchange bleExchange;
+        private bool F_useBluetooth;
+        private bool F_BleChangeDev;
+        private bool F_waitFirstAnsewBle;
+        private bool F_wasWatchDog;
+        private bool F_needStartScan;
+        private bool F_needDisconnect;
+        private bool F_needConnectBleDev;
+        private bool F_notProcessSelectBleDev;
+        private bool F_nowScaning;
+        private int cntrNoAnswBleDev;
+        private int cntrWdt;
+        private int stepWdt;
+
+        private void ShowExComPorts()
+        {
+            this.listStrComPorts = SerialPort.GetPortNames().OrderBy(name => name).ToList();
+            this.ComToolStripMenuItem.DropDownItems.Clear();
+            foreach (string name in this.listStrComPorts)
+            {
+                this.ComToolStripMenuItem.DropDownItems.Add(name, null, new EventHandler(this.ComPortToolStripMenuItem_Click));
+            }
+        }
+
+        /// <summary>
+        /// Opens NameComPort at BaudRate with the parity of ParityComboBox and times SendTimer to the
+        /// baud. F_clickPort keeps the baud items' CheckedChanged from reopening the port.
+        /// </summary>
+        private void openComModbus()
+        {
+            if (this.ModBus.OpenComPort(this.NameComPort, this.BaudRate, this.ParityComboBox.SelectedIndex))
+            {
+                this.F_clickPort = true;
+                this.RenewShowParComPort();
+                this.F_clickPort = false;
+            }
+            else
+            {
+                this.ComLabel.Text = "No connection.";
+                this.BaudLabel.Text = "Скорость: " + this.BaudRate;
+            }
+            this.setTimerInterval(100 + (1200000 / this.BaudRate));
+        }
+
+        private void startOpenModbus()
+        {
+            if (!string.IsNullOrEmpty(this.NameComPort))
+            {
+                this.openComModbus();
+            }
+        }
+
+        /// <summary>
+        /// When no port is open, asks every listed port at once for the device info (state 0) and
+        /// opens the first whose answer comes from NumDev.
+        /// </summary>
+        private void startFindDevUsb()
+        {
+            if (this.ModBus.isOpenPort() || this.F_useBluetooth)
+            {
+                return;
+            }
+            this.listUsbClassModBusRTU.Clear();
+            foreach (string name in this.listStrComPorts)
+            {
+                ClassModBusRTU modBus = new ClassModBusRTU();
+                if (modBus.OpenComPort(name, this.BaudRate, this.ParityComboBox.SelectedIndex) && modBus.PrepareSend(this.NumDev, 3, 100, 9))
+                {
+                    modBus.SendTx();
+                }
+                this.listUsbClassModBusRTU.Add(modBus);
+            }
+            this.nameComUsb = "";
+            for (int wait = 0; (wait < 10) && (this.nameComUsb == ""); wait++)
+            {
+                System.Threading.Thread.Sleep(50 + (120000 / this.BaudRate));
+                for (int i = 0; (i < this.listUsbClassModBusRTU.Count) && (this.nameComUsb == ""); i++)
+                {
+                    int num = this.listUsbClassModBusRTU[i].GetReceivedData(ref this.receive);
+                    if ((num == 23) && (this.receive[0] == this.NumDev) && this.listUsbClassModBusRTU[i].crc16(ref this.receive, 0, num, false))
+                    {
+                        this.nameComUsb = this.listStrComPorts[i];
+                        this.nameDevUsb = Encoding.ASCII.GetString(this.receive, 3, 16).Trim();
+                    }
+                }
+            }
+            foreach (ClassModBusRTU modBus in this.listUsbClassModBusRTU)
+            {
+                modBus.CloseComPort();
+            }
+            this.listUsbClassModBusRTU.Clear();
+            if (this.nameComUsb != "")
+            {
+                this.NameComPort = this.nameComUsb;
+                this.openComModbus();
+                this.SostToolStripStatusLabel.Text = this.nameDevUsb + ": " + this.nameComUsb;
+            }
+        }
+
+        /// <summary>
+        /// Takes next_cntr_send into cntr_send, or DEV_READ_MEAS when nothing is asked, sends its
+        /// request and logs it.
+        /// </summary>
+        private void Ask()
+        {
+            this.cntr_send = (this.next_cntr_send != EMPTY) ? this.next_cntr_send : DEV_READ_MEAS;
+            this.next_cntr_send = EMPTY;
+            bool sent;
+            switch (this.cntr_send)
+            {
+                case 0:
+                    sent = this.ModBus.PrepareSend(this.NumDev, 3, 100, 9);
+                    break;
+                case DEV_READ_MEAS:
+                    sent = this.ModBus.PrepareSend(this.NumDev, 3, 200, 24);
+                    break;
+                case 2:
+                    sent = this.ModBus.PrepareSend(this.NumDev, 3, 0, 49);
+                    break;
+                case 10:
+                    sent = this.ModBus.PrepareSend(this.NumDev, 6, (ushort) (309 + this.AnNum), (short) this.AnData);
+                    break;
+                case DEV_AN_SAVE:
+                    sent = this.ModBus.PrepareSendArr(this.NumDev, (ushort) (298 + (2 * this.AnNum)), new ushort[] { (ushort) this.anArr[0], (ushort) this.anArr[1] });
+                    break;
+                case 12:
+                    sent = this.ModBus.PrepareSend(this.NumDev, 3, (ushort) (298 + (2 * this.AnNum)), 2);
+                    break;
+                case DEV_SAVE_NAME:
+                    byte[] name = Encoding.ASCII.GetBytes(this.confForm.NameTextBox.Text.PadRight(16).Substring(0, 16));
+                    ushort[] regs = new ushort[8];
+                    for (int i = 0; i < 8; i++)
+                    {
+                        regs[i] = (ushort) ((name[2 * i] << 8) | name[(2 * i) + 1]);
+                    }
+                    sent = this.ModBus.PrepareSendArr(this.NumDev, 100, regs);
+                    break;
+                case DEV_PASSW_ENTER:
+                    sent = this.ModBus.PrepareSend(this.NumDev, 6, 400, (short) this.enterPass);
+                    break;
+                case DEV_PASSW_NEW_SAVE:
+                    sent = this.ModBus.PrepareSend(this.NumDev, 6, 401, (short) this.newPass);
+                    break;
+                case DEV_PASSW_RESET:
+                    sent = this.ModBus.PrepareSend(this.NumDev, 6, 402, 0);
+                    break;
+                default:
+                    int index = this.cntr_send - DEV_Ch1_NOM_SAVE;
+                    sent = this.ModBus.PrepareSend(this.NumDev, 6, (ushort) (SaveRegs[index] + this.cntrSaveOnePar), (short) this.GetSaveValue(index));
+                    break;
+            }
+            if (sent)
+            {
+                this.ModBus.SendTx();
+                this.Debug_Window.richTextBox1.AppendText(System.Environment.NewLine);
+                this.ShowSendData();
+            }
+        }
+
+        /// <summary>
+        /// Handles the answer to the last request. False when nothing came, the CRC is wrong or
+        /// another device answered; an error answer shows its code and ends a running save.
+        /// </summary>
+        private bool Process_Answer()
+        {
+            this.numReceive = this.ModBus.GetReceivedData(ref this.receive);
+            if (this.numReceive == 0)
+            {
+                this.TransmProgressBar.Value = (this.TransmProgressBar.Value > 0) ? 0 : 1;
+                this.SostToolStripStatusLabel.Text = "нет ответа";
+                this.cntrNoAnswDev++;
+                return false;
+            }
+            this.ShowAnswer();
+            if (!this.ModBus.crc16(ref this.receive, 0, this.numReceive, false))
+            {
+                this.SostToolStripStatusLabel.Text = "ошибка CRC";
+                this.cntrNoAnswDev++;
+                return false;
+            }
+            if (this.receive[0] != this.NumSend)
+            {
+                this.SostToolStripStatusLabel.Text = "ответ другого устройства: " + this.receive[0];
+                this.cntrNoAnswDev++;
+                return false;
+            }
+            this.TransmProgressBar.Value = (this.TransmProgressBar.Value < this.TransmProgressBar.Maximum) ? (this.TransmProgressBar.Value + 1) : 0;
+            if (this.cntrNoAnswDev > 0)
+            {
+                this.cntrNoAnswDev = 0;
+                this.SostToolStripStatusLabel.Text = "";
+            }
+            if ((this.receive[1] & 0x80) != 0)
+            {
+                this.SostToolStripStatusLabel.Text = "ошибка прибора, код " + this.receive[2];
+                this.F_saveAll = false;
+                this.F_wasButton = false;
+                return true;
+            }
+            if (this.cntr_send == 0)
+            {
+                this.confForm.NameTextBox.Text = Encoding.ASCII.GetString(this.receive, 3, 16).Trim();
+                this.confForm.SerialLabel.Text = this.RxReg(8).ToString();
+            }
+            else if (this.cntr_send == DEV_READ_MEAS)
+            {
+                for (int i = 0; i < 12; i++)
+                {
+                    this.UdevMgArr[i] = BitConverter.ToSingle(this.receive, 3 + (4 * i));
+                    this.UtextBoxArr[i].Text = this.UdevMgArr[i].ToString(this.formatter);
+                }
+            }
+            else if (this.cntr_send == 2)
+            {
+                this.ShowConfig();
+            }
+            else if (this.cntr_send == 12)
+            {
+                this.AnPanel.ShowAnData(this.RxReg(0), this.RxReg(1));
+            }
+            else if (this.F_saveAll && (this.cntr_send >= DEV_Ch1_NOM_SAVE))
+            {
+                this.cntrSaveOnePar++;
+                if (this.cntrSaveOnePar < this.numCnrtSaveOnePar)
+                {
+                    this.next_cntr_send = this.cntr_send;
+                    return true;
+                }
+                this.GetSaveControls()[this.cntr_send - DEV_Ch1_NOM_SAVE].BackColor = this.NoNeedSaveDevParam;
+                this.cntrSaveAll++;
+                this.cntrSaveOnePar = 0;
+                this.next_cntr_send = this.queueDevSave[this.cntrSaveAll];
+                this.numCnrtSaveOnePar = ((this.next_cntr_send < DEV_SHEME_SAVE) && (((this.next_cntr_send - DEV_Ch1_NOM_SAVE) % 3) != 2)) ? 2 : 1;
+                if (this.next_cntr_send != EMPTY)
+                {
+                    return true;
+                }
+                this.F_saveAll = false;
+                this.next_cntr_send = 2;
+            }
+            if (this.F_wasButton)
+            {
+                this.SostToolStripStatusLabel.Text = "выполнено";
+                this.F_wasButton = false;
+            }
+            return true;
+        }
+
+        /// <summary>Register reg of a read answer that starts at register 0 of the request.</summary>
+        private ushort RxReg(int reg)
+        {
+            return (ushort) ((this.receive[3 + (2 * reg)] << 8) | this.receive[4 + (2 * reg)]);
+        }
+
+        private void SetIndex(Control cb, int index)
+        {
+            ((ComboBox) cb).SelectedIndex = (index < ((ComboBox) cb).Items.Count) ? index : -1;
+        }
+
+        /// <summary>Shows the configuration (registers 0-48) in the parameter controls.</summary>
+        private void ShowConfig()
+        {
+            Control[] c = this.GetSaveControls();
+            for (int i = 0; i < 3; i++)
+            {
+                c[3 * i].Text = this.getFloatFromRxConfig(this.receive, 3 + (8 * i)).ToString(this.formatter);
+                c[(3 * i) + 1].Text = BitConverter.ToSingle(this.receive, 7 + (8 * i)).ToString(this.formatter);
+                this.SetIndex(c[(3 * i) + 2], this.RxReg(14 + i) / 3);
+                int rs = 10 + (6 * i);
+                c[rs].Text = this.RxReg(29 + (6 * i)).ToString();
+                this.SetIndex(c[rs + 1], this.RxReg(30 + (6 * i)));
+                this.SetIndex(c[rs + 2], this.RxReg(31 + (6 * i)));
+                this.SetIndex(c[rs + 3], this.RxReg(32 + (6 * i)));
+                this.SetIndex(c[rs + 4], this.RxReg(33 + (6 * i)) - 1);
+                c[rs + 5].Text = (this.RxReg(34 + (6 * i)) / 10f).ToString(this.formatter);
+                int an = 28 + (4 * i);
+                this.SetIndex(c[an], this.RxReg(17 + (4 * i)));
+                this.SetIndex(c[an + 1], this.RxReg(18 + (4 * i)));
+                c[an + 2].Text = (this.RxReg(19 + (4 * i)) / 10f).ToString(this.formatter);
+                c[an + 3].Text = (this.RxReg(20 + (4 * i)) / 10f).ToString(this.formatter);
+            }
+            ushort sheme = this.RxReg(12);
+            this.ShemeComboBox.Text = (sheme == 3) ? this.Sheme55n_49[0] : ((sheme == 4) ? this.Sheme55n_49[1] : this.Sheme54_55c[0]);
+            this.BrightTextBox.Text = this.RxReg(47).ToString();
+            this.SetIndex(this.PasswEnComboBox, this.RxReg(48));
+            this.SetColorParameters(this.YesParam);
+        }
+
+        /// <summary>The parameter controls in the order of their save states, from DEV_Ch1_NOM_SAVE to DEV_PASSW_EN_SAVE.</summary>
+        private Control[] GetSaveControls()
+        {
+            return new Control[] {
+                this.Ch1NomTextBox, this.Ch1DenomTextBox, this.Ch1MultComboBox, this.Ch2NomTextBox, this.Ch2DenomTextBox, this.Ch2MultComboBox,
+                this.Ch3NomTextBox, this.Ch3DenomTextBox, this.Ch3MultComboBox, this.ShemeComboBox,
+                this.RS1NumComboBox, this.RS1ProtComboBox, this.RS1BaudComboBox, this.RS1ConfComboBox, this.Pu25ParRs1comboBox, this.Pu25TimeRs1TextBox,
+                this.RS2NumComboBox, this.RS2ProtComboBox, this.RS2BaudComboBox, this.RS2ConfComboBox, this.Pu25ParRs2comboBox, this.Pu25TimeRs2TextBox,
+                this.RS3NumComboBox, this.RS3ProtComboBox, this.RS3BaudComboBox, this.RS3ConfComboBox, this.Pu25ParRs3comboBox, this.Pu25TimeRs3TextBox,
+                this.An1ParComboBox, this.An1TypeComboBox, this.An1BegTextBox, this.An1EndTextBox,
+                this.An2ParComboBox, this.An2TypeComboBox, this.An2BegTextBox, this.An2EndTextBox,
+                this.An3ParComboBox, this.An3TypeComboBox, this.An3BegTextBox, this.An3EndTextBox,
+                this.BrightTextBox, this.PasswEnComboBox };
+        }
+
+        /// <summary>The value that save state DEV_Ch1_NOM_SAVE + index writes; a nominal or denominator by halves (cntrSaveOnePar).</summary>
+        private ushort GetSaveValue(int index)
+        {
+            if ((index < 8) && ((index % 3) != 2))
+            {
+                float[] floats = new float[] { this.K1nomNew, this.K1denomNew, 0f, this.K2nomNew, this.K2denomNew, 0f, this.K3nomNew, this.K3denomNew };
+                byte[] bytes = BitConverter.GetBytes(floats[index]);
+                return (ushort) ((bytes[2 * this.cntrSaveOnePar] << 8) | bytes[(2 * this.cntrSaveOnePar) + 1]);
+            }
+            ushort[] values = new ushort[] {
+                0, 0, (ushort) this.Ch1MultNew, 0, 0, (ushort) this.Ch2MultNew, 0, 0, (ushort) this.Ch3MultNew, this.ShemeNew,
+                this.Rs1NumNew, this.Rs1ProtNew, this.Rs1BaudNew, this.Rs1ConfNew, this.RS1Pu25ParNew, this.RS1Pu25TimeNew,
+                this.Rs2NumNew, this.Rs2ProtNew, this.Rs2BaudNew, this.Rs2ConfNew, this.RS2Pu25ParNew, this.RS2Pu25TimeNew,
+                this.Rs3NumNew, this.Rs3ProtNew, this.Rs3BaudNew, this.Rs3ConfNew, this.RS3Pu25ParNew, this.RS3Pu25TimeNew,
+                this.An1ParNew, this.An1TypeNew, this.An1BegNew, this.An1EndNew, this.An2ParNew, this.An2TypeNew, this.An2BegNew, this.An2EndNew,
+                this.An3ParNew, this.An3TypeNew, this.An3BegNew, this.An3EndNew, this.BrightNew, this.PasswEnNew };
+            return values[index];
+        }
+
+        /// <summary>queueDevSave gets the save state of every control that needs saving, in state order, then EMPTY.</summary>
+        private void MakeQueueSaving()
+        {
+            Control[] c = this.GetSaveControls();
+            int num = 0;
+            for (int i = 0; i < c.Length; i++)
+            {
+                if (c[i].BackColor == this.NeedSaveDevParam)
+                {
+                    this.queueDevSave[num++] = DEV_Ch1_NOM_SAVE + i;
+                }
+            }
+            this.queueDevSave[num] = EMPTY;
+        }
+
+        /// <summary>
+        /// One tick of the search by serial number: at each rate of arrFindBaudRate the find request
+        /// goes to address 254, and the answer brings the device's address. With no answer at any
+        /// rate, oldBaudRate comes back.
+        /// </summary>
+        private void WorkFind()
+        {
+            if (this.cntrWaitFind == 0)
+            {
+                this.BaudRate = this.arrFindBaudRate[this.cntrFind];
+                this.ModBus.OpenComPort(this.NameComPort, this.BaudRate, this.ParityComboBox.SelectedIndex);
+                if (this.ModBus.PrepareSend(0xfe, 6, 500, (short) Convert.ToUInt16(this.findDev.SerialTextBox.Text)))
+                {
+                    this.ModBus.SendTx();
+                    this.Debug_Window.richTextBox1.AppendText(System.Environment.NewLine);
+                    this.ShowSendData();
+                }
+                this.cntrWaitFind = 1;
+                return;
+            }
+            this.numReceive = this.ModBus.GetReceivedData(ref this.receive);
+            if ((this.numReceive == 8) && (this.receive[1] == 6) && this.ModBus.crc16(ref this.receive, 0, 8, false))
+            {
+                this.ShowAnswer();
+                this.NumDev = this.receive[0];
+                this.NumDev1ComboBox.Text = this.NumDev.ToString();
+                this.openComModbus();
+                this.findDev.ResultLabel.Text = "Найден: адрес " + this.NumDev + ", скорость " + this.BaudRate;
+                this.next_cntr_send = 0;
+            }
+            else if (++this.cntrWaitFind > 3)
+            {
+                this.cntrWaitFind = 0;
+                if (++this.cntrFind >= this.arrFindBaudRate.Length)
+                {
+                    this.BaudRate = this.oldBaudRate;
+                    this.openComModbus();
+                    this.findDev.ResultLabel.Text = "не найден";
+                    this.next_cntr_send = EMPTY;
+                }
+            }
+        }
+
+        /// <summary>The indicator parameter number 1..3 of its name.</summary>
+        private ushort getAnParamFromStr(string str)
+        {
+            return (ushort) (Array.IndexOf(this.IndPU25Param54c, str) + 1);
+        }
+
+        private float Pu25TimeRsTextBox_TextChanged(object sender, EventArgs e)
+        {
+            this.myWorkVsElements.OnlyFloatLength(sender, 5);
+            TextBox tb = (TextBox) sender;
+            float ff = 0f;
+            if (tb.Text.Length > 0)
+            {
+                ff = Convert.ToSingle(tb.Text, this.formatter);
+            }
+            return ff;
+        }
+
+        private bool CheckEnsDevices(string name)
+        {
+            return (name != null) && this.EnsDevices.Any(dev => name.StartsWith(dev));
+        }
+
+        private void StartConnectBleDev()
+        {
+            DevBle_Name_Id dev = this.devBleNameIdList.Find(d => d.Name == this.CheckBleDevName);
+            this.showBleWait();
+            this.bleForm.FindBleLabel.Text = "Подключение...";
+            if (dev != null)
+            {
+                this.bleExchange.ConnectDevice(dev.Id);
+            }
+            else
+            {
+                this.CantConBleDev();
+            }
+        }
+
+        private void CantConBleDev()
+        {
+            this.F_useBluetooth = false;
+            this.F_BleChangeDev = false;
+            this.StopWatchDogTimer();
+            this.ComLabel.Text = "No connection.";
+            this.BaudLabel.Text = "";
+            this.bleForm.FindBleLabel.Text = "Нет подключения";
+            for (int i = 0; i < this.bleForm.BleListBox.Items.Count; i++)
+            {
+                if (this.bleForm.BleListBox.GetItemChecked(i))
+                {
+                    this.F_notProcessSelectBleDev = true;
+                    this.bleForm.BleListBox.SetItemChecked(i, false);
+                }
+            }
+        }
+
+        private void ShowBleIsDisconnected()
+        {
+            this.ComLabel.Text = "No connection.";
+            this.BaudLabel.Text = "";
+            this.bleForm.FindBleLabel.Text = "Отключено";
+        }
+
+        /// <summary>After the first answer over BLE, the connected device is checked in the list.</summary>
+        private void SelCheckConnectedDevice()
+        {
+            int i = this.bleForm.BleListBox.Items.IndexOf(this.CheckBleDevName);
+            if ((i >= 0) && !this.bleForm.BleListBox.GetItemChecked(i))
+            {
+                this.F_notProcessSelectBleDev = true;
+                this.bleForm.BleListBox.SetItemChecked(i, true);
+            }
+            this.bleForm.FindBleLabel.Text = "Подключено: " + this.CheckBleDevName;
+        }
+
+        private void BleExchange_Event_IsConnected()
+        {
+            this.F_useBluetooth = true;
+            this.F_BleChangeDev = false;
+            this.F_waitFirstAnsewBle = true;
+            this.ComLabel.Text = this.CheckBleDevName + ": Connected";
+            this.BaudLabel.Text = "Bluetooth";
+            this.next_cntr_send = 0;
+        }
+
+        /// <summary>A disconnect that was asked for goes on to the scan or the connection that asked for it.</summary>
+        private void BleExchange_Event_IsDisconnected()
+        {
+            this.F_useBluetooth = false;
+            this.F_needDisconnect = false;
+            if (this.F_needStartScan)
+            {
+                this.F_needStartScan = false;
+                this.StopWatchDogTimer();
+                this.StartSearchBleDev();
+            }
+            else if (this.F_needConnectBleDev)
+            {
+                this.F_needConnectBleDev = false;
+                this.StartConnectBleDev();
+            }
+            else
+            {
+                this.F_BleChangeDev = false;
+                this.ShowBleIsDisconnected();
+            }
+        }
+
+        private void BleExchange_Event_RemovedScan(BluetoothLEDeviceDisplay bLDD)
+        {
+            int i = this.devBleNameIdList.FindIndex(d => d.Id == bLDD.Id);
+            if (i >= 0)
+            {
+                this.devBleNameIdList.RemoveAt(i);
+                this.bleForm.BleListBox.Items.RemoveAt(i);
+            }
+        }
+
+        private void BleExchange_Event_CantConnect()
+        {
+            this.CantConBleDev();
         }
     }
 }
