@@ -166,6 +166,7 @@ namespace E8conf101
                 if (args.Length > 4)
                 {
                     this.inArgs = args;
+                    this.strNameXml = this.GetNameParamXml();
                 }
                 else
                 {
