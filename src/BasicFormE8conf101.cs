@@ -1317,7 +1317,7 @@ namespace E8conf101
                 this.F_saveAll = false;
                 this.next_cntr_send = 2;
             }
-            if (this.F_wasButton)
+            if (this.F_wasButton && (this.cntr_send >= DEV_PASSW_ENTER))
             {
                 this.SostToolStripStatusLabel.Text = "выполнено";
                 this.F_wasButton = false;

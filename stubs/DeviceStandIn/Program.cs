@@ -295,6 +295,7 @@ namespace DeviceStandIn
             List<byte> rx = new List<byte>();
             DateTime lastRx = DateTime.Now;
             DateTime nextInd = DateTime.Now;
+            bool indicator = false;
             while (true)
             {
                 int num = port.BytesToRead;
@@ -315,8 +316,14 @@ namespace DeviceStandIn
                         port.Write(answer, 0, answer.Length);
                     }
                     device.AfterAnswer();
+                    if (!indicator && device.IndicatorMode)
+                    {
+                        // The first indicator frame follows a switch to the indicator protocol after a second.
+                        nextInd = DateTime.Now.AddSeconds(1);
+                    }
                 }
-                if (device.IndicatorMode && (DateTime.Now >= nextInd))
+                indicator = device.IndicatorMode;
+                if (indicator && (DateTime.Now >= nextInd))
                 {
                     port.Write(device.IndicatorFrame(), 0, 12);
                     nextInd = DateTime.Now.AddMilliseconds(device.IndicatorPeriod);
