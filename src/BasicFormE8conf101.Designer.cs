@@ -1468,6 +1468,7 @@ namespace E8conf101
             SendTimer.Interval = 225;
             SendTimer.Tick += new EventHandler(SendTimer_Tick);
             ClientSize = new Size(880, 545);
+            StartPosition = FormStartPosition.Manual;
             Controls.AddRange(new Control[] { ComLabel, BaudLabel, NumDev1ComboBox, ParityComboBox, TransmProgressBar, ConfButton, ChGroupBox, AnGroupBox, RsGroupBox, PassGroupBox, UGroupBox });
             Controls.AddRange(buttons);
             Controls.AddRange(new Control[] { Pu25checkBox, Pu25textBox, Prot101CheckBox, ModbusSetButton, AnPanel, statusStrip1, menuStrip1 });

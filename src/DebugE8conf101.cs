@@ -13,6 +13,7 @@ namespace E8conf101
             this.richTextBox1 = new RichTextBox();
             this.richTextBox1.Dock = DockStyle.Fill;
             this.ClientSize = new Size(600, 300);
+            this.StartPosition = FormStartPosition.Manual;
             this.Controls.Add(this.richTextBox1);
             this.Text = "Отладка";
         }
