@@ -129,7 +129,7 @@ namespace E8conf101.Tests
             {
                 Assert.True(DateTime.Now < end, "timed out");
                 this.Click("SendTimer_Tick");
-                Thread.Sleep(40);
+                Thread.Sleep(60);
             }
             while ((done != null) && !done());
         }
