@@ -1047,6 +1047,7 @@ namespace E8conf101
         private int cntrSaveOnePar;
         private int numCnrtSaveOnePar = 1;
         private bool F_saveAll;
+        private bool F_sqrt3;
         private bool F_wasButton;
         private bool F_clickPort;
         private bool F_noReactClickPort;
@@ -1340,6 +1341,7 @@ namespace E8conf101
         private void ShowConfig()
         {
             Control[] c = this.GetSaveControls();
+            this.F_sqrt3 = this.receive[DEV_RS1_BAUD_SAVE] == 1;
             for (int i = 0; i < 3; i++)
             {
                 c[3 * i].Text = this.getFloatFromRxConfig(this.receive, 3 + (8 * i)).ToString(this.formatter);
@@ -1380,13 +1382,13 @@ namespace E8conf101
                 this.BrightTextBox, this.PasswEnComboBox };
         }
 
-        /// <summary>The value that save state DEV_Ch1_NOM_SAVE + index writes; a nominal or denominator by halves (cntrSaveOnePar).</summary>
+        /// <summary>The value that save state DEV_Ch1_NOM_SAVE + index writes; a nominal or denominator by halves (cntrSaveOnePar). With the √3 flag of the last configuration read, a nominal is written multiplied by √3.</summary>
         private ushort GetSaveValue(int index)
         {
             if ((index < 8) && ((index % 3) != 2))
             {
                 float[] floats = new float[] { this.K1nomNew, this.K1denomNew, 0f, this.K2nomNew, this.K2denomNew, 0f, this.K3nomNew, this.K3denomNew };
-                byte[] bytes = BitConverter.GetBytes(floats[index]);
+                byte[] bytes = BitConverter.GetBytes(((index % 3) == 0) && this.F_sqrt3 ? floats[index] * (float) Math.Sqrt(3.0) : floats[index]);
                 return (ushort) ((bytes[2 * this.cntrSaveOnePar] << 8) | bytes[(2 * this.cntrSaveOnePar) + 1]);
             }
             ushort[] values = new ushort[] {

@@ -8,18 +8,23 @@ namespace E8conf101.Tests
     /// <summary>Saving the configuration, and the password.</summary>
     public class SaveTests
     {
-        [Fact]
-        public void SaveWritesChangedParametersAndReadsThemBack()
+        [Theory]
+        [InlineData("", "10000")]
+        [InlineData("--sqrt3", "5774")]
+        public void SaveWritesChangedParametersAndReadsThemBack(string deviceArgs, string nominal)
         {
-            using (Rig rig = new Rig(""))
+            using (Rig rig = new Rig(deviceArgs))
             {
                 rig.Open();
                 rig.Click("ReadButton_Click");
                 TextBox nom = rig.F<TextBox>("Ch1NomTextBox");
                 TextBox end = rig.F<TextBox>("An1EndTextBox");
-                rig.Tick(() => nom.Text == "10000");
+                TextBox denom = rig.F<TextBox>("Ch1DenomTextBox");
+                rig.Tick(() => nom.Text == nominal);
                 nom.Text = "12345.0";
                 Rig.Call(rig.Form, "Ch1NomTextBox_Leave", nom, EventArgs.Empty);
+                denom.Text = "250";
+                Rig.Call(rig.Form, "Ch1DenomTextBox_Leave", denom, EventArgs.Empty);
                 end.Text = "20";
                 Rig.Call(rig.Form, "An1EndTextBox_Leave", end, EventArgs.Empty);
                 rig.F<ComboBox>("An1TypeComboBox").SelectedIndex = 2;
@@ -29,10 +34,11 @@ namespace E8conf101.Tests
                 Assert.Contains("-> 01-06-00-00-", rig.Log);
                 Assert.Contains("-> 01-06-00-01-", rig.Log);
                 rig.Tick();
-                nom.Text = end.Text = "";
+                nom.Text = denom.Text = end.Text = "";
                 rig.Click("ReadButton_Click");
                 rig.Tick(() => nom.Text != "");
                 Assert.Equal("12345", nom.Text);
+                Assert.Equal("250", denom.Text);
                 Assert.Equal("20", end.Text);
                 Assert.Equal("4-20мА", rig.F<ComboBox>("An1TypeComboBox").Text);
             }
