@@ -37,6 +37,10 @@ namespace E8conf101
             this.Text = title;
         }
 
+        public delegate void ComPortWrite(byte[] buffer, int offset, int count);
+
+        public delegate int ComPortRead(ref byte[] buffer, int offset, int count, int lenRd);
+
         protected abstract void Write(byte[] buffer, int offset, int count);
 
         protected abstract int Read(ref byte[] buffer, int offset, int count, int lenRd);
@@ -91,10 +95,6 @@ namespace E8_SetRelay
 
     public class Form1 : E8conf101.SubConfiguratorStandIn
     {
-        public delegate void ComPortWrite(byte[] buffer, int offset, int count);
-
-        public delegate int ComPortRead(ref byte[] buffer, int offset, int count, int lenRd);
-
         public event ComPortWrite Event_ComPortWriteForm1;
 
         public event ComPortRead Event_ComPortReadForm1;
@@ -121,10 +121,6 @@ namespace E8_Trimm_101
 
     public class FormIEC101 : E8conf101.SubConfiguratorStandIn
     {
-        public delegate void ComPortWrite(byte[] buffer, int offset, int count);
-
-        public delegate int ComPortRead(ref byte[] buffer, int offset, int count, int lenRd);
-
         public event ComPortWrite Event_ComPortWriteFormIEC101;
 
         public event ComPortRead Event_ComPortReadFormIEC101;
@@ -151,10 +147,6 @@ namespace TrimmRTC
 
     public class FormRTC1 : E8conf101.SubConfiguratorStandIn
     {
-        public delegate void ComPortWrite(byte[] buffer, int offset, int count);
-
-        public delegate int ComPortRead(ref byte[] buffer, int offset, int count, int lenRd);
-
         public event ComPortWrite Event_ComPortWriteFormIEC101;
 
         public event ComPortRead Event_ComPortReadFormIEC101;
@@ -181,10 +173,6 @@ namespace TrimmInd_3c
 
     public class FormIND1 : E8conf101.SubConfiguratorStandIn
     {
-        public delegate void ComPortWrite(byte[] buffer, int offset, int count);
-
-        public delegate int ComPortRead(ref byte[] buffer, int offset, int count, int lenRd);
-
         public event ComPortWrite Event_ComPortWriteFormIND1;
 
         public event ComPortRead Event_ComPortReadFormIND1;
@@ -211,10 +199,6 @@ namespace SettingEthernet
 
     public class SetEthernet : E8conf101.SubConfiguratorStandIn
     {
-        public delegate void ComPortWrite(byte[] buffer, int offset, int count);
-
-        public delegate int ComPortRead(ref byte[] buffer, int offset, int count, int lenRd);
-
         public event ComPortWrite Event_ComPortWriteFormEthernet;
 
         public event ComPortRead Event_ComPortReadFormEthernet;
