@@ -226,7 +226,7 @@ namespace E8conf101
             bleForm.Show();
             Point loc = this.Location;
             loc.X += 350;
-            loc.Y += DEV_PASSW_RESET;
+            loc.Y += 16;
             bleForm.Location = loc;
 
             bleForm.Show();

@@ -42,7 +42,9 @@ namespace E8conf101.Tests
             using (BasicFormE8conf101 form = new BasicFormE8conf101(new[] { "-", "/dev/none", "19200", "e" }))
             {
                 Assert.Null(Rig.Get(form, "inArgs"));
+                Rig.Call(form, "BasicForm_FormClosing", form, new FormClosingEventArgs(CloseReason.UserClosing, false));
             }
+            File.Delete(Rig.Settings);
             using (Rig rig = new Rig(null))
             {
                 rig.Form = new BasicFormE8conf101(new[] { "-", rig.Port, "4800", "e", "7" });
