@@ -206,16 +206,16 @@ namespace E8conf101
 
         /// <summary>
         /// Reads a 4-byte single from rc at pos using the host's byte order, so the device's byte
-        /// order must match the machine's. When the byte at DEV_RS1_BAUD_SAVE is 1, the value is
-        /// divided by √3 before it is rounded to the nearest whole number. Example: 17320.5 becomes
-        /// 10000.
+        /// order must match the machine's. When byte 30, the low byte of register 13 (the √3 flag),
+        /// is 1, the value is divided by √3 before it is rounded to the nearest whole number.
+        /// Example: 17320.5 becomes 10000.
         /// </summary>
         private float getFloatFromRxConfig(byte[] rc, int pos)
         {
             float num = 0f;
             byte[] value = new byte[] { rc[pos], rc[pos + 1], rc[pos + 2], rc[pos + 3] };
             num = BitConverter.ToSingle(value, 0);
-            if (rc[DEV_RS1_BAUD_SAVE] == 1)
+            if (rc[30] == 1)
             {
                 num /= (float) Math.Sqrt(3.0);
             }
@@ -314,8 +314,8 @@ namespace E8conf101
 
         /// <summary>
         /// Builds the indicator text from the five character bytes data[2]..data[6]. data[7] gives
-        /// the 1-based digit position, 1..5, after which a "." is inserted. Leading bytes equal to
-        /// DEV_RS1_PU25_PAR_SAVE are skipped until the first digit or point has been emitted, and
+        /// the 1-based digit position, 1..5, after which a "." is inserted. Leading blanks (' ') are
+        /// skipped until the first digit or point has been emitted, and
         /// from then on every byte is kept. Example: with data[7]=3, a leading filler byte and the
         /// digits '1','2','3','4', the text is "12.34".
         /// </summary>
@@ -329,7 +329,7 @@ namespace E8conf101
                 str = str + ".";
                 flag = true;
             }
-            else if (data[2] != DEV_RS1_PU25_PAR_SAVE)
+            else if (data[2] != ' ')
             {
                 str = str + Convert.ToChar(data[2]).ToString();
                 flag = true;
@@ -344,7 +344,7 @@ namespace E8conf101
             {
                 str = str + Convert.ToChar(data[3]).ToString();
             }
-            else if (data[3] != DEV_RS1_PU25_PAR_SAVE)
+            else if (data[3] != ' ')
             {
                 str = str + Convert.ToChar(data[3]).ToString();
                 flag = true;
@@ -359,7 +359,7 @@ namespace E8conf101
             {
                 str = str + Convert.ToChar(data[4]).ToString();
             }
-            else if (data[4] != DEV_RS1_PU25_PAR_SAVE)
+            else if (data[4] != ' ')
             {
                 str = str + Convert.ToChar(data[4]).ToString();
                 flag = true;
@@ -374,7 +374,7 @@ namespace E8conf101
             {
                 str = str + Convert.ToChar(data[5]).ToString();
             }
-            else if (data[5] != DEV_RS1_PU25_PAR_SAVE)
+            else if (data[5] != ' ')
             {
                 str = str + Convert.ToChar(data[5]).ToString();
                 flag = true;
@@ -389,7 +389,7 @@ namespace E8conf101
             {
                 str = str + Convert.ToChar(data[6]).ToString();
             }
-            else if (data[6] != DEV_RS1_PU25_PAR_SAVE)
+            else if (data[6] != ' ')
             {
                 str = str + Convert.ToChar(data[6]).ToString();
                 flag = true;
@@ -848,12 +848,6 @@ namespace E8conf101
                 this.startOpenModbus();
             }
             this.startFindDevUsb();
-            Point point = new Point {
-                X = base.Location.X + this.TransmProgressBar.Location.X,
-                Y = (base.Location.Y + this.TransmProgressBar.Location.Y) + DEV_RS1_CONF_SAVE
-            };
-            // The Size is constructed and then discarded, so this line has no effect.
-            new Size(0x31d, 200);
         }
 
         /// <summary>
@@ -1341,7 +1335,7 @@ namespace E8conf101
         private void ShowConfig()
         {
             Control[] c = this.GetSaveControls();
-            this.F_sqrt3 = this.receive[DEV_RS1_BAUD_SAVE] == 1;
+            this.F_sqrt3 = this.receive[30] == 1;
             for (int i = 0; i < 3; i++)
             {
                 c[3 * i].Text = this.getFloatFromRxConfig(this.receive, 3 + (8 * i)).ToString(this.formatter);
