@@ -2,7 +2,6 @@ namespace E8conf101
 {
     using E8ConfBluetooth;
     using System;
-    using System.CodeDom.Compiler;
     using System.Collections.Generic;
     using System.Drawing;
     using System.Globalization;
@@ -212,15 +211,13 @@ namespace E8conf101
         /// </summary>
         private float getFloatFromRxConfig(byte[] rc, int pos)
         {
-            float num = 0f;
-            byte[] value = new byte[] { rc[pos], rc[pos + 1], rc[pos + 2], rc[pos + 3] };
-            num = BitConverter.ToSingle(value, 0);
+            float num = BitConverter.ToSingle(rc, pos);
             if (rc[30] == 1)
             {
                 num /= (float) Math.Sqrt(3.0);
             }
             // Math.Round uses banker's rounding, so 2.5 becomes 2 and 3.5 becomes 4.
-            return (float) Math.Round((double) num);
+            return (float) Math.Round(num);
         }
 
         /// <summary>
@@ -266,7 +263,7 @@ namespace E8conf101
                             // primary screen's bounds. This stops the form from opening off-screen
                             // after a monitor is removed. A point on a secondary monitor is
                             // treated as invalid and centred.
-                            if (((((point.X >= 0) && (point.Y >= 0)) && (point.X < size.Width)) && (point.Y < size.Height)))
+                            if ((point.X >= 0) && (point.Y >= 0) && (point.X < size.Width) && (point.Y < size.Height))
                             {
                                 base.Location = point;
                             }
@@ -276,7 +273,7 @@ namespace E8conf101
                             }
                             point.X = Convert.ToInt32(reader.GetAttribute("DebugWindowX"));
                             point.Y = Convert.ToInt32(reader.GetAttribute("DebugWindowY"));
-                            if (((((point.X >= 0) && (point.Y >= 0)) && (point.X < size.Width)) && (point.Y < size.Height)))
+                            if ((point.X >= 0) && (point.Y >= 0) && (point.X < size.Width) && (point.Y < size.Height))
                             {
                                 this.Debug_Window.Location = point;
                             }
@@ -284,11 +281,10 @@ namespace E8conf101
                             {
                                 this.Debug_Window.StartPosition = FormStartPosition.CenterScreen;
                             }
-                            Size size2 = new Size {
+                            this.Debug_Window.Size = new Size {
                                 Width = Convert.ToInt32(reader.GetAttribute("DebugSizeWidth")),
                                 Height = Convert.ToInt32(reader.GetAttribute("DebugSizeHeight"))
                             };
-                            this.Debug_Window.Size = size2;
                         }
                         catch
                         {
@@ -432,8 +428,7 @@ namespace E8conf101
                 }
                 else
                 {
-                    ProgressBar transmProgressBar = this.TransmProgressBar;
-                    transmProgressBar.Value++;
+                    this.TransmProgressBar.Value++;
                     this.cntrNoAnswDev = 0;
                 }
                 this.SostToolStripStatusLabel.Text = "есть данные для E8DU";
@@ -458,22 +453,20 @@ namespace E8conf101
             // unit whose own address is unknown. NumDev stays 254 afterwards.
             if (this.cntrResProtRs == 1)
             {
-                string str;
                 this.NumDev1ComboBox.Text = "254";
                 this.NumDev = 0xfe;
-                if (this.ModBus.PrepareSend(this.NumDev, (byte) 0xe8, (ushort) 1, (short) 0))
+                if (this.ModBus.PrepareSend(this.NumDev, 0xe8, 1, 0))
                 {
                     this.ModBus.SendTx();
-                    byte[] buffer2 = new byte[8];
-                    string str6 = "";
-                    this.ModBus.GetSendData(ref buffer2);
-                    this.NumSend = buffer2[0];
-                    foreach (byte num4 in buffer2)
+                    byte[] buffer = new byte[8];
+                    string hex = "";
+                    this.ModBus.GetSendData(ref buffer);
+                    this.NumSend = buffer[0];
+                    foreach (byte b in buffer)
                     {
-                        str6 = str6 + num4.ToString("X2") + " ";
+                        hex = hex + b.ToString("X2") + " ";
                     }
-                    str = System.Environment.NewLine + "Запрос : " + str6 + "  --->  ";
-                    this.Debug_Window.richTextBox1.AppendText(str);
+                    this.Debug_Window.richTextBox1.AppendText(Environment.NewLine + "Запрос : " + hex + "  --->  ");
                     this.ModbusSetButton.Enabled = true;
                     this.cntrResProtRs = 2;
                     this.Pu25textBox.Text = "";
@@ -486,20 +479,18 @@ namespace E8conf101
             }
             else if (this.cntrWait4second > this.wait4second)
             {
-                string str;
-                if (this.ModBus.PrepareSend(this.NumDev, (byte) 0xe8, (ushort) 1, (short) 0))
+                if (this.ModBus.PrepareSend(this.NumDev, 0xe8, 1, 0))
                 {
                     this.ModBus.SendTx();
                     byte[] buffer = new byte[8];
-                    string str2 = "";
+                    string hex = "";
                     this.ModBus.GetSendData(ref buffer);
                     this.NumSend = buffer[0];
-                    foreach (byte num2 in buffer)
+                    foreach (byte b in buffer)
                     {
-                        str2 = str2 + num2.ToString("X2") + " ";
+                        hex = hex + b.ToString("X2") + " ";
                     }
-                    str = System.Environment.NewLine + "Запрос : " + str2 + "  --->  ";
-                    this.Debug_Window.richTextBox1.AppendText(str);
+                    this.Debug_Window.richTextBox1.AppendText(Environment.NewLine + "Запрос : " + hex + "  --->  ");
                     this.ModbusSetButton.Enabled = true;
                     this.cntrResProtRs = 2;
                     this.Pu25textBox.Text = "";
@@ -758,13 +749,11 @@ namespace E8conf101
                             }
                             else
                             {
-                                int num1 = this.cntrNoAnswBleDev + 1;
-                                this.cntrNoAnswBleDev = num1;
                                 // Over BLE, a new request is sent only after an answer arrives or
                                 // after more than 10 silent ticks. The disconnect is reported only
                                 // once the first answer has been received. Before that, the code
                                 // keeps retrying quietly.
-                                if (num1 > 10)
+                                if (++this.cntrNoAnswBleDev > 10)
                                 {
                                     this.Ask();
                                     if (!this.F_waitFirstAnsewBle)
@@ -800,12 +789,11 @@ namespace E8conf101
                 this.ModBus.GetSendData(ref sendData);
             }
             this.NumSend = sendData[0];
-            foreach (byte num in sendData)
+            foreach (byte b in sendData)
             {
-                str = str + num.ToString("X2") + " ";
+                str = str + b.ToString("X2") + " ";
             }
-            string str3 = "Запрос : " + str + "  --->  ";
-            this.Debug_Window.richTextBox1.AppendText(str3);
+            this.Debug_Window.richTextBox1.AppendText("Запрос : " + str + "  --->  ");
         }
 
         private void ShowAnswer()
@@ -815,8 +803,7 @@ namespace E8conf101
             {
                 str = str + this.receive[i].ToString("X2") + " ";
             }
-            string str3 = "Ответ : " + str;
-            this.Debug_Window.richTextBox1.AppendText(str3);
+            this.Debug_Window.richTextBox1.AppendText("Ответ : " + str);
         }
 
         /// <summary>
@@ -856,11 +843,9 @@ namespace E8conf101
         /// </summary>
         private void BasicForm_FormClosing(object sender, FormClosingEventArgs e)
         {
-            FileStream stream = null;
-            XmlTextWriter writer = null;
             e.Cancel = false;
-            stream = new FileStream(this.strNameXml + ".xml", FileMode.Create);
-            writer = new XmlTextWriter(stream, Encoding.Unicode) {
+            FileStream stream = new FileStream(this.strNameXml + ".xml", FileMode.Create);
+            XmlTextWriter writer = new XmlTextWriter(stream, Encoding.Unicode) {
                 Formatting = Formatting.Indented
             };
             writer.WriteStartDocument();
@@ -901,7 +886,7 @@ namespace E8conf101
                 }
                 this.inArgs[4] = this.NumDev1ComboBox.Text;
                 System.Diagnostics.Process process = new System.Diagnostics.Process {
-                    StartInfo = { FileName = this.inArgs[0] + ".exe", Arguments = string.Concat(new object[] { this.inArgs[0], " ", this.NameComPort, " ", this.BaudRate, " ", this.inArgs[3], " ", this.inArgs[4] }) }
+                    StartInfo = { FileName = this.inArgs[0] + ".exe", Arguments = this.inArgs[0] + " " + this.NameComPort + " " + this.BaudRate + " " + this.inArgs[3] + " " + this.inArgs[4] }
                 };
                 process.Start();
             }
@@ -924,7 +909,6 @@ namespace E8conf101
                     {
                         current.Checked = true;
                         this.BaudRate = Convert.ToInt32(current.Text);
-                        Convert.ToInt32(current.Tag);
                     }
                     else
                     {
@@ -1226,7 +1210,7 @@ namespace E8conf101
             if (sent)
             {
                 this.ModBus.SendTx();
-                this.Debug_Window.richTextBox1.AppendText(System.Environment.NewLine);
+                this.Debug_Window.richTextBox1.AppendText(Environment.NewLine);
                 this.ShowSendData();
             }
         }
@@ -1424,7 +1408,7 @@ namespace E8conf101
                 if (this.ModBus.PrepareSend(0xfe, 6, 500, (short) Convert.ToUInt16(this.findDev.SerialTextBox.Text)))
                 {
                     this.ModBus.SendTx();
-                    this.Debug_Window.richTextBox1.AppendText(System.Environment.NewLine);
+                    this.Debug_Window.richTextBox1.AppendText(Environment.NewLine);
                     this.ShowSendData();
                 }
                 this.cntrWaitFind = 1;
