@@ -317,78 +317,78 @@ namespace E8conf101
         /// </summary>
         private void GetDataInd(byte[] data)
         {
-            bool flag = false;
+            bool started = false;
             string str = "";
             if (data[7] == 1)
             {
                 str = str + Convert.ToChar(data[2]).ToString();
                 str = str + ".";
-                flag = true;
+                started = true;
             }
             else if (data[2] != ' ')
             {
                 str = str + Convert.ToChar(data[2]).ToString();
-                flag = true;
+                started = true;
             }
             if (data[7] == 2)
             {
                 str = str + Convert.ToChar(data[3]).ToString();
                 str = str + ".";
-                flag = true;
+                started = true;
             }
-            else if (flag)
+            else if (started)
             {
                 str = str + Convert.ToChar(data[3]).ToString();
             }
             else if (data[3] != ' ')
             {
                 str = str + Convert.ToChar(data[3]).ToString();
-                flag = true;
+                started = true;
             }
             if (data[7] == 3)
             {
                 str = str + Convert.ToChar(data[4]).ToString();
                 str = str + ".";
-                flag = true;
+                started = true;
             }
-            else if (flag)
+            else if (started)
             {
                 str = str + Convert.ToChar(data[4]).ToString();
             }
             else if (data[4] != ' ')
             {
                 str = str + Convert.ToChar(data[4]).ToString();
-                flag = true;
+                started = true;
             }
             if (data[7] == 4)
             {
                 str = str + Convert.ToChar(data[5]).ToString();
                 str = str + ".";
-                flag = true;
+                started = true;
             }
-            else if (flag)
+            else if (started)
             {
                 str = str + Convert.ToChar(data[5]).ToString();
             }
             else if (data[5] != ' ')
             {
                 str = str + Convert.ToChar(data[5]).ToString();
-                flag = true;
+                started = true;
             }
             if (data[7] == 5)
             {
                 str = str + Convert.ToChar(data[6]).ToString();
                 str = str + ".";
-                flag = true;
+                started = true;
             }
-            else if (flag)
+            else if (started)
             {
                 str = str + Convert.ToChar(data[6]).ToString();
             }
             else if (data[6] != ' ')
             {
                 str = str + Convert.ToChar(data[6]).ToString();
-                flag = true;
+                started = true;
             }
             this.Pu25textBox.Text = str;
         }
@@ -578,29 +578,29 @@ namespace E8conf101
             }
             for (int i = 0; i < ((index - this.indexRxInd) + 1); i++)
             {
-                int num3 = this.indexRxInd + i;
-                if (num3 >= this.ModBus.Rx_Lenght)
+                int pos = this.indexRxInd + i;
+                if (pos >= this.ModBus.Rx_Lenght)
                 {
-                    num3 -= this.ModBus.Rx_Lenght;
+                    pos -= this.ModBus.Rx_Lenght;
                 }
-                // The byte before a match may lie at the end of the ring when num3 is 0.
-                int num4 = num3 - 1;
-                if (num4 < 0)
+                // The byte before a match may lie at the end of the ring when pos is 0.
+                int start = pos - 1;
+                if (start < 0)
                 {
-                    num4 += this.ModBus.Rx_Lenght;
+                    start += this.ModBus.Rx_Lenght;
                 }
-                // crc16 is passed num4, which is the unwrapped start index, so the CRC covers
-                // bytes from that index onward as crc16 itself handles them.
-                if ((data[num3] == 0xdd) && (data[num4] == 1) && this.ModBus.crc16(ref data, num4, 12, false))
+                // crc16 is passed start, the ring index of the frame's first byte. It does not wrap,
+                // so a frame that crosses the end of the ring fails the check.
+                if ((data[pos] == 0xdd) && (data[start] == 1) && this.ModBus.crc16(ref data, start, 12, false))
                 {
                     for (int j = 0; j < 12; j++)
                     {
-                        int num6 = num4 + j;
-                        if (num6 >= this.ModBus.Rx_Lenght)
+                        int ringIndex = start + j;
+                        if (ringIndex >= this.ModBus.Rx_Lenght)
                         {
-                            num6 -= this.ModBus.Rx_Lenght;
+                            ringIndex -= this.ModBus.Rx_Lenght;
                         }
-                        src[j] = data[num6];
+                        src[j] = data[ringIndex];
                     }
                     this.GetDataInd(src);
                     return true;
@@ -704,7 +704,7 @@ namespace E8conf101
             }
             else
             {
-                bool flag = false;
+                bool answered = false;
                 if (this.cntrResProtRs < 3)
                 {
                     this.ProcessSetModbus();
@@ -720,7 +720,7 @@ namespace E8conf101
                 }
                 else
                 {
-                    flag = this.Process_Answer();
+                    answered = this.Process_Answer();
                     if (this.F_notProcessSelectBleDev)
                     {
                         this.F_notProcessSelectBleDev = false;
@@ -736,7 +736,7 @@ namespace E8conf101
                     {
                         if (this.bleExchange.isConnected())
                         {
-                            if (flag)
+                            if (answered)
                             {
                                 this.Ask();
                                 this.cntrNoAnswBleDev = 0;
@@ -939,15 +939,15 @@ namespace E8conf101
                     item.Checked = false;
                 }
             }
-            foreach (ToolStripMenuItem item2 in this.BaudToolStripMenuItem.DropDownItems)
+            foreach (ToolStripMenuItem item in this.BaudToolStripMenuItem.DropDownItems)
             {
-                if (item2.Text == this.BaudRate.ToString())
+                if (item.Text == this.BaudRate.ToString())
                 {
-                    item2.Checked = true;
+                    item.Checked = true;
                 }
                 else
                 {
-                    item2.Checked = false;
+                    item.Checked = false;
                 }
             }
         }
